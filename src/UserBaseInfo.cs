@@ -84,10 +84,9 @@ namespace velsavio.UserCenter
 			if	( arrayInfo.Length == 10 )
 			{
 				obj.UserID = arrayInfo[0].Trim () ;
-				obj.NickName = arrayInfo[0].Trim () ;
-				obj.UserName = arrayInfo[1].Trim () ;
-				obj.Sex = arrayInfo[2].Trim () ;
-				obj.UserName = arrayInfo[3].Trim () ;
+				obj.NickName = arrayInfo[1].Trim () ;
+				obj.UserName = arrayInfo[2].Trim () ;
+				obj.Sex = arrayInfo[3].Trim () ;
 				obj.UserPhone = arrayInfo[4].Trim () ;
 				obj.UserMail = arrayInfo[5].Trim() ;
 				obj.QQ = arrayInfo[6].Trim() ;

@@ -1,6 +1,9 @@
 using velsavio.UserCenter.Tools;
 using Xunit;
 
+//SystemParameter 是静态的，测试不并行
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace velsavio.UserCenter.Tests
 {
     public class EncryptTest

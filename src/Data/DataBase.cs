@@ -297,11 +297,7 @@ namespace velsavio.UserCenter.Data
 
 			try
 			{
-				myCommand.CommandText = SpName;
-				myCommand.CommandType = CommandType.StoredProcedure;
-				myCommand.Parameters.Clear();
-				foreach(SqlParameter parameter in parameters)
-					myCommand.Parameters.Add(parameter);
+				SetmyCommand ( SpName , parameters ) ;
 				myCommand.ExecuteNonQuery();
 			}
 			finally
