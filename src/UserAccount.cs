@@ -119,7 +119,7 @@ namespace velsavio.UserCenter
             DataHelper DataHelper = new DataHelper();
             Passport Passport = new Passport();
             PassportElement PassportValue = Passport.GetPassport();
-            if (PassportValue.UserID == string.Empty || PassportValue.UserID == "0")
+            if (!Function.CheckValiable(PassportValue.UserID) || PassportValue.UserID == "0")
                 return "NoPassport";
             else
             {
@@ -132,7 +132,6 @@ namespace velsavio.UserCenter
                 }
                 else
                     return "NotDbPassWord";
-                NewPassWord = Function.NoneEncrypt(NewPassWord);
                 this.EditUserPassWord(PassportValue.UserID, NewPassWord);
                 return "ChangeSucceed";
             }
