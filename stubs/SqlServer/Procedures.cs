@@ -64,7 +64,7 @@ namespace SqlServerStandIn
 				["St_UserAccount_Insert"] = c => c.ReturnStatus = InsertAccount(c),
 				["St_UserBaseInfo_Insert"] = c => SaveBaseInfo(c, "INSERT", c.Arg("@UserID")),
 				["St_UserBaseInfo_Edit"] = c => Execute("UPDATE UserBaseInfo SET " + string.Join(", ", BaseInfo.Select((Field, i) => Field + " = $" + (i + 2))) + " WHERE UserID = $1",
-					new[] { c.Arg("@UserID") }.Concat(BaseInfo.Select(Field => c.Arg("@" + Field))).ToArray()),
+					BaseInfoValues(c, c.Arg("@UserID"))),
 				["XPage"] = XPage,
 				["St_GlobalUser_CreateUpdateDelete"] = GlobalUser,
 			};
@@ -103,7 +103,13 @@ namespace SqlServerStandIn
 		private void SaveBaseInfo(Call c, string Insert, object UserID)
 		{
 			Execute(Insert + " INTO UserBaseInfo (UserID, " + string.Join(", ", BaseInfo) + ") VALUES ($1, " + string.Join(", ", BaseInfo.Select((Field, i) => "$" + (i + 2))) + ")",
-				new[] { UserID }.Concat(BaseInfo.Select(Field => c.Arg("@" + Field))).ToArray());
+				BaseInfoValues(c, UserID));
+		}
+
+		//UserID 及各基本资料参数的值，依次对应 $1、$2 ...
+		private static object[] BaseInfoValues(Call c, object UserID)
+		{
+			return new[] { UserID }.Concat(BaseInfo.Select(Field => c.Arg("@" + Field))).ToArray();
 		}
 
 		//第 @PageNumber 页（从 1 开始），每页 @PageSize 条；返回状态为全部记录数
@@ -185,7 +191,7 @@ namespace SqlServerStandIn
 				}
 			}
 			for (int i = 0; i < Result.Columns.Length; i++)
-				Result.IsInteger[i] |= Result.Rows.Count > 0 && Result.Rows.All(Row => Row[i] is long || Row[i] is DBNull) && Result.Rows.Any(Row => Row[i] is long);
+				Result.IsInteger[i] |= Result.Rows.All(Row => Row[i] is long || Row[i] is DBNull) && Result.Rows.Any(Row => Row[i] is long);
 			return Result;
 		}
 	}
