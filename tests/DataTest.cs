@@ -119,13 +119,15 @@ namespace velsavio.UserCenter.Tests
 
             AccountInfo.UserID = UserID;
             AccountInfo.UserAccount = NewAccount();
-            BaseInfo.NickName = "小兰";
+            BaseInfo.NickName = "小兰的博客 - Little Orchid Blog";
+            BaseInfo.UserMail = AccountInfo.UserAccount + "@mail.example.cn";
             string Updated;
             Assert.Equal(1, Global.UserRegisterUpdateDelete(2, AccountInfo, BaseInfo, out Updated));
             Assert.Equal(UserID, Updated);
             UserBaseInfoElement Read = new UserBaseInfo().GetUserBaseInfo(UserID, "");
             Assert.Equal(AccountInfo.UserAccount, Read.UserAccount);
-            Assert.Equal("小兰", Read.NickName);
+            Assert.Equal(BaseInfo.NickName, Read.NickName);
+            Assert.Equal(BaseInfo.UserMail, Read.UserMail);
 
             string Deleted;
             Assert.Equal(1, Global.UserRegisterUpdateDelete(3, AccountInfo, BaseInfo, out Deleted));

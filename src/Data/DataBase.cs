@@ -280,8 +280,7 @@ namespace velsavio.UserCenter.Data
 
 			try
 			{
-				myCommand.CommandText = SpName ;
-				myCommand.CommandType = CommandType.StoredProcedure;
+				SetmyCommand ( SpName , new SqlParameter[0] ) ;
 				myCommand.ExecuteNonQuery () ;
 			}
 			finally
@@ -334,18 +333,23 @@ namespace velsavio.UserCenter.Data
 		{
 			SqlCommand command = CreateCommand ( spName , parameters ) ;
 
-			myDs = new System.Data.DataSet () ;
-			myDa = new System.Data.SqlClient.SqlDataAdapter () ;
-			myDa.SelectCommand = command ;
-			myDa.Fill ( myDs ) ;
+			try
+			{
+				myDs = new System.Data.DataSet () ;
+				myDa = new System.Data.SqlClient.SqlDataAdapter () ;
+				myDa.SelectCommand = command ;
+				myDa.Fill ( myDs ) ;
 
-			DataTable dt = myDs.Tables[0] ;
+				DataTable dt = myDs.Tables[0] ;
 
-			returnValue = (int)command.Parameters["ReturnValue"].Value;
+				returnValue = (int)command.Parameters["ReturnValue"].Value;
 
-			CloseDataBase () ;
-
-			return dt ;
+				return dt ;
+			}
+			finally
+			{
+				CloseDataBase () ;
+			}
 		}
 		
 		private void SetmyCommand ( string SpName , SqlParameter[] parameters )

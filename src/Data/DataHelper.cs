@@ -13,7 +13,7 @@ namespace velsavio.UserCenter.Data
 				{
 					DB.MakeInParameter("@IDField",SqlDbType.VarChar,100,IDField),
 					DB.MakeInParameter("@TableName",SqlDbType.VarChar,100,TableName),
-					DB.MakeInParameter("@Where",SqlDbType.VarChar,100,Where)
+					DB.MakeInParameter("@Where",SqlDbType.VarChar,1000,Where)
 				};
 
 			return DB.getInt ( "St_Get_Record_Count" , CommandType.StoredProcedure , parms ) > 0 ;

@@ -46,7 +46,7 @@ GO
 CREATE PROCEDURE St_Get_Record_Count
 	@IDField varchar(100),
 	@TableName varchar(100),
-	@Where varchar(100) = NULL
+	@Where varchar(1000) = NULL
 AS
 	SET NOCOUNT ON
 	DECLARE @Sql nvarchar(4000)
@@ -154,12 +154,12 @@ CREATE PROCEDURE St_GlobalUser_CreateUpdateDelete
 	@UserID varchar(30) = NULL,
 	@UserAccount nvarchar(50) = NULL,
 	@UserPwd nvarchar(50) = NULL,
-	@NickName nvarchar(20) = NULL,
+	@NickName nvarchar(50) = NULL,
 	@UserName nvarchar(20) = NULL,
-	@UserMail nvarchar(20) = NULL,
+	@UserMail nvarchar(100) = NULL,
 	@Sex nvarchar(2) = NULL,
 	@UserPhone nvarchar(50) = NULL,
-	@qq nvarchar(20) = NULL,
+	@qq nvarchar(100) = NULL,
 	@HomePage nvarchar(100) = NULL,
 	@Address nvarchar(100) = NULL,
 	@PostCode nvarchar(10) = NULL,
