@@ -46,7 +46,6 @@ namespace velsavio.UserCenter.Tools
 		{
 			if ( Function.CheckValiable ( cookie ) )
 			{
-				cookie = new HttpCookie ( _CookieName ) ;
 				cookie.Values.Remove( Name ) ;
 				cookie = ConvertCookie () ;
 				HttpContext.Current.Response.Cookies.Set( cookie ) ;
@@ -92,9 +91,10 @@ namespace velsavio.UserCenter.Tools
 			get
 			{
 				string Value = string.Empty ;
-				if  ( Function.CheckValiable ( cookie ) )
+				HttpCookie theCookie = HttpContext.Current.Request.Cookies[ cookieName ] ;
+				if  ( Function.CheckValiable ( theCookie ) )
 				{
-					Value = cookie.Values[Name] ;
+					Value = theCookie.Values[Name] ;
 				}
 				return Value ;
 			}
