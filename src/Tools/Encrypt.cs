@@ -70,7 +70,7 @@ namespace velsavio.UserCenter.Tools
 
                 if (Function.CheckValiable(keyvalue))
                 {
-                    Retstr = DescDecrypt(Retstr, keyvalue);//使用DecE解密方式
+                    Retstr = DesDecrypt(Retstr, keyvalue);//使用DecE解密方式
                 }
             }
             return Retstr;
@@ -102,7 +102,7 @@ namespace velsavio.UserCenter.Tools
         /// <param name="pToDecrypt">已Des加密方式加密过的字符串</param>
         /// <param name="sKey">加密密钥</param>
         /// <returns></returns>
-        private string DescDecrypt(string pToDecrypt, string sKey)
+        private string DesDecrypt(string pToDecrypt, string sKey)
         {
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             byte[] inputByteArray = Convert.FromBase64String(pToDecrypt);
@@ -131,8 +131,7 @@ namespace velsavio.UserCenter.Tools
                 provider.FromXmlString(xmlPublicKey);
                 byte[] bytestoencrypt = Encoding.UTF8.GetBytes(m_strEncryptString);
                 byte[] ciphertext = provider.Encrypt(bytestoencrypt, false);
-                string strr = Convert.ToBase64String(ciphertext);
-                return strr;
+                return Convert.ToBase64String(ciphertext);
             }
             catch (Exception ex)
             {
@@ -154,8 +153,7 @@ namespace velsavio.UserCenter.Tools
                 provider.FromXmlString(xmlPrivateKey);
                 byte[] bytestodecrypt = Convert.FromBase64String(m_strDecryptString);
                 byte[] plaintext = provider.Decrypt(bytestodecrypt, false);
-                string strr = Encoding.UTF8.GetString(plaintext);
-                return strr;
+                return Encoding.UTF8.GetString(plaintext);
             }
             catch (Exception ex)
             {
