@@ -82,8 +82,8 @@ namespace velsavio.UserCenter.Data
 				myCommand.CommandText = spName;
 				myCommand.CommandType = type;
 				myCommand.Parameters.Clear();
-				foreach	( SqlParameter parami in parameters )
-					myCommand.Parameters.Add ( parami ) ;
+				foreach	( SqlParameter param in parameters )
+					myCommand.Parameters.Add ( param ) ;
 
 				myDa.SelectCommand = myCommand;
 				myDa.Fill ( myDs ) ;
@@ -122,7 +122,7 @@ namespace velsavio.UserCenter.Data
 		{
 			myConn.Open();
 
-			int a;
+			int result;
 
 			try 
 			{
@@ -131,19 +131,19 @@ namespace velsavio.UserCenter.Data
 				myCommand.Parameters.Clear();
 				foreach ( SqlParameter param in parameters ) 
 					myCommand.Parameters.Add( param ) ;
-				a = (int)myCommand.ExecuteScalar();
+				result = (int)myCommand.ExecuteScalar();
 			}
 			finally
 			{
 				myConn.Close();
 			}
-			return a;
+			return result;
 		}
 		public int getInt(string spName,CommandType type)
 		{
 			myConn.Open();
 
-			int a;
+			int result;
 
 			try 
 			{
@@ -151,13 +151,13 @@ namespace velsavio.UserCenter.Data
 				myCommand.CommandType = type;
 				myCommand.Parameters.Clear();
 
-				a = (int)myCommand.ExecuteScalar();
+				result = (int)myCommand.ExecuteScalar();
 			}
 			finally
 			{
 				myConn.Close();
 			}
-			return a;
+			return result;
 		}
 		#endregion
 
@@ -324,8 +324,7 @@ namespace velsavio.UserCenter.Data
 			{
 				myConn.Close();
 			}
-			object tmpVal =	myCommand.Parameters["@ReturnID"].Value;
-			ReturnID = tmpVal.ToString () ;
+			ReturnID = myCommand.Parameters["@ReturnID"].Value.ToString () ;
 			return returnValue ;
 		}
 
