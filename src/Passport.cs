@@ -32,7 +32,7 @@ namespace velsavio.UserCenter
             if (UserID == "0" || UserID == string.Empty)
                 Records = DataHelper.GetRecord("UserID,UserAccount,NickName", "1", "VIEW_UserBaseInfo", "UserAccount='" + (UserAccount == null ? null : UserAccount.Replace("'", "''")) + "'", "");
             else
-                Records = DataHelper.GetRecord("UserID,UserAccount,NickName", "1", "VIEW_UserBaseInfo", "UserID='" + UserID.ToString().Replace("'", "''") + "'", "");
+                Records = DataHelper.GetRecord("UserID,UserAccount,NickName", "1", "VIEW_UserBaseInfo", "UserID='" + UserID.Replace("'", "''") + "'", "");
 
             if (Records.Rows.Count > 0)
             {

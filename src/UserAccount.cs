@@ -45,7 +45,7 @@ namespace velsavio.UserCenter
                 return "系统中找不到账户名为：“" + UserAccount + "”的账号！";
             else
             {
-                if (RecordValue.ToString() != PassWord)
+                if (RecordValue != PassWord)
                     return "密码不正确！";
                 else
                     return "LoginSucceed";
@@ -116,7 +116,6 @@ namespace velsavio.UserCenter
         //返回值信息
         public string ChangeUserPassWord(string OldPassWord, string NewPassWord)
         {
-            DataHelper DataHelper = new DataHelper();
             Passport Passport = new Passport();
             PassportElement PassportValue = Passport.GetPassport();
             if (!Function.CheckValiable(PassportValue.UserID) || PassportValue.UserID == "0")

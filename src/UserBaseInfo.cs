@@ -115,7 +115,6 @@ namespace velsavio.UserCenter
 
 		public DataTable XPage(string Where,int PageSize,int PageNumber,out int RecordCount)
 		{
-			RecordCount = 0 ;
 			return DA.XPage ( Where , PageSize , PageNumber , out RecordCount ) ;
 		}
 	}

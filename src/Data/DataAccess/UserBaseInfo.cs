@@ -59,14 +59,13 @@ namespace velsavio.UserCenter.Data.DataAccess
 		public bool IsExists(string email)
 		{
 			DataHelper DataHelper = new DataHelper();
-			return DataHelper.IsRecordExists("UserID", "UserBaseInfo", string.Format("UserMail='{0}'",email.ToString().Replace("'", "''")));
+			return DataHelper.IsRecordExists("UserID", "UserBaseInfo", string.Format("UserMail='{0}'",email.Replace("'", "''")));
 		}
 
 
         public DataTable XPage(string Where, int PageSize, int PageNumber, out int RecordCount)
 		{
 			string Tables = "VIEW_UserBaseInfo";
-			RecordCount=0;
 			if(Where!=string.Empty) Tables=string.Format("{0} WHERE {1}",Tables,Where);
 			DataBase DB = new DataBase();
 			SqlParameter[] parameters = 
